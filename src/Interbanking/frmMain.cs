@@ -86,7 +86,7 @@ namespace Interbanking
                     sLine = "";
                 sr.Close();
 
-                if (Convert.ToString(sLine).Trim() == "")
+                if (sLine.Trim() == "")
                 {
                     mFecha = String.Format("{0:yyyyMMdd}", System.DateTime.Today);
                 }
